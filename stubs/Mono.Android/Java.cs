@@ -6,7 +6,6 @@ using Android.Runtime;
 
 namespace Java.Lang
 {
-	[Register ("java/lang/Object", DoNotGenerateAcw = true)]
 	public class Object : IJavaObject
 	{
 		public IntPtr Handle { get; private set; }
@@ -79,7 +78,6 @@ namespace Java.Util
 	{
 	}
 
-	[Register ("java/util/EventObject", DoNotGenerateAcw = true)]
 	public class EventObject : Java.Lang.Object
 	{
 		protected EventObject (IntPtr javaReference, JniHandleOwnership transfer)
@@ -91,7 +89,6 @@ namespace Java.Util
 
 namespace Android.Content
 {
-	[Register ("android/content/Context", DoNotGenerateAcw = true)]
 	public abstract class Context : Java.Lang.Object
 	{
 	}
